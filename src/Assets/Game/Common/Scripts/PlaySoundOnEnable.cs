@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class PlaySoundOnEnable : MonoBehaviour
+{
+    public PlaySoundOnEnable()
+    {
+        
+    }
+
+	private void OnEnable()
+    {
+        if (Singleton<GameplayManager>.Instance.IsRunning)
+        {
+            Singleton<SoundManager>.Instance.PlaySmashSound();
+        }
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+using Dallevex.NGUIExtensions;
+
+        public class MAWindowRegister : UIWindow
+        {
+        }

@@ -1,0 +1,54 @@
+using Dallevex.Generic;
+using Dallevex.NGUIExtensions;
+using System.Collections;
+using UnityEngine;
+using Boomlagoon.JSON;
+
+public class MAWindowStartMenu : UIWindow
+{
+        public GameObject motdContainer;
+        public UILabel motdMessage;
+
+        private void OnEnable()
+        {
+                ArmoryWebManager.UploadIfPending();
+                StatsWebManager.UploadIfPending();
+        }
+
+        private IEnumerator DownloadMotd()
+        {
+                string url = "http://motd.example/home/getmotd";
+                var headers = new Hashtable();
+                headers["Accept"] = "application/json";
+                WWW www = new WWW(url, null, headers);
+                yield return www;
+
+                if (www.error != null || string.IsNullOrEmpty(www.text))
+                {
+                        motdContainer.SetActive(false);
+                }
+                else
+                {
+                        motdContainer.SetActive(true);
+                        Motd motd = DeserializeJSON(www.text);
+                        motdMessage.text = motd.Content;
+                }
+        }
+
+        private Motd DeserializeJSON(string json)
+        {
+                var jsonObject = JSONObject.Parse(json);
+
+                string content = jsonObject.GetString("Content");
+
+                return new Motd
+                {
+                        Content = content
+                };
+        }
+}
+
+public class Motd
+{
+        public string Content { get; set; }
+}

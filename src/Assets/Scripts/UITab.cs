@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public abstract class UITab : MonoBehaviour 
+{
+	public virtual void OnDisable()
+	{
+
+	}
+}

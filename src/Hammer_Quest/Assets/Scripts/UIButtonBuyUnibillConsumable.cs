@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class UIButtonBuyUnibillConsumable : MonoBehaviour {
+
+	public string unibillId;
+
+	private void OnClick() {
+		Unibiller.initiatePurchase(unibillId);
+    }
+}

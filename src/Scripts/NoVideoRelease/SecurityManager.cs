@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SecurityManager : Singleton<SecurityManager> {
+	public string NetworkingSecureKey;
+	public string PlayerPrefsSecureKey;
+}
