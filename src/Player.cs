@@ -580,6 +580,6 @@ public class Player : Singleton<Player> {
 
 	public enum CharState
 	{
-		IDLE, STARTING, ALIVE, HURT, DEAD
+		IDLE, STARTING, ALIVE, HURT, DEAD, ATTACK, CRASHING
 	}
 }

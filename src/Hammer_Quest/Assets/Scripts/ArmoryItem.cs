@@ -1,4 +1,5 @@
 using UnityEngine;
+using WeaponType = ArmoryDbWeapon.ArmoryWeaponType;
 
 public class ArmoryItem : MonoBehaviour {
 

@@ -8,16 +8,18 @@ public class MAWindowStartMenu : UIWindow
 {
         public GameObject motdContainer;
         public UILabel motdMessage;
+        public string motdUrl = "http://motd.example/home/getmotd";
 
         private void OnEnable()
         {
                 ArmoryWebManager.UploadIfPending();
                 StatsWebManager.UploadIfPending();
+                StartCoroutine(DownloadMotd());
         }
 
         private IEnumerator DownloadMotd()
         {
-                string url = "http://motd.example/home/getmotd";
+                string url = motdUrl;
                 var headers = new Hashtable();
                 headers["Accept"] = "application/json";
                 WWW www = new WWW(url, null, headers);

@@ -1,0 +1,6 @@
+namespace Quest
+{
+    public enum QuestType
+    {
+    }
+}

@@ -1,0 +1,7 @@
+public enum SectionType {
+	Standard, End, EndAny, Start, Random, Slide
+}
+
+public enum ObstacleType {
+	None, Crate
+}

@@ -1,0 +1,3 @@
+public enum ChestType {
+	Rusty, Iron, Normal, Rare
+}

@@ -1,0 +1,5 @@
+namespace HammerQuest {
+	public enum ChapterState {
+		Normal, Free
+	}
+}

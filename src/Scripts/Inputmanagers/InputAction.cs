@@ -1,0 +1,3 @@
+public enum InputAction {
+	Nothing, Jump, Slide, Hit, Hit2, Attack
+}
