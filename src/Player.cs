@@ -168,7 +168,7 @@ public class Player : Singleton<Player> {
 			case "Chest":
 				other.gameObject.SetActive(false);
 				ChestType cType = ChestType.Normal;
-				switch(other.transform.parent.name){
+				switch(other.transform.parent.name.Split(new string[] { " - " }, StringSplitOptions.None)[0]){
 					case "Rusty Chest":
 						cType = ChestType.Rusty;
 						break;

@@ -1,0 +1,177 @@
+// Stand-in for Unity's UnityEngine: colliders, CharacterController, Rigidbody, triggers and raycasts over a ground plane at y = 0, plain and headless.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine {
+	[Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+
+	public class Collider : Component {
+		public bool enabled = true;
+		public bool isTrigger;
+		internal virtual Vector3 BoxCenter { get { return Vector3.zero; } }
+		internal virtual Vector3 BoxSize { get { return Vector3.zero; } }
+
+		// World axis-aligned box around the collider's shape, turned and scaled with its transform.
+		public Bounds bounds {
+			get {
+				var t = transform;
+				Vector3 s = t.lossyScale, z = BoxSize, h = new Vector3(Mathf.Abs(z.x * s.x), Mathf.Abs(z.y * s.y), Mathf.Abs(z.z * s.z)) * 0.5f;
+				Quaternion q = t.rotation;
+				Vector3 ax = q * Vector3.right * h.x, ay = q * Vector3.up * h.y, az = q * Vector3.forward * h.z;
+				var e = new Vector3(Mathf.Abs(ax.x) + Mathf.Abs(ay.x) + Mathf.Abs(az.x), Mathf.Abs(ax.y) + Mathf.Abs(ay.y) + Mathf.Abs(az.y), Mathf.Abs(ax.z) + Mathf.Abs(ay.z) + Mathf.Abs(az.z));
+				return new Bounds(t.TransformPoint(BoxCenter), e * 2f);
+			}
+		}
+		internal bool Alive { get { return enabled && !destroyed && go.activeInHierarchy; } }
+	}
+
+	public class BoxCollider : Collider {
+		public Vector3 center;
+		public Vector3 size = Vector3.one;
+		internal override Vector3 BoxCenter { get { return center; } }
+		internal override Vector3 BoxSize { get { return size; } }
+	}
+
+	public class SphereCollider : Collider {
+		public Vector3 center;
+		public float radius = 0.5f;
+		internal override Vector3 BoxCenter { get { return center; } }
+		internal override Vector3 BoxSize { get { return Vector3.one * radius * 2f; } }
+	}
+
+	public class CapsuleCollider : Collider {
+		public Vector3 center;
+		public float radius = 0.5f;
+		public float height = 2f;
+		public int direction = 1;
+		internal override Vector3 BoxCenter { get { return center; } }
+		internal override Vector3 BoxSize {
+			get {
+				float d = radius * 2f, l = Mathf.Max(height, d);
+				return direction == 0 ? new Vector3(l, d, d) : direction == 2 ? new Vector3(d, d, l) : new Vector3(d, l, d);
+			}
+		}
+	}
+
+	// An upright capsule that moves only when told and stands on the ground plane.
+	public class CharacterController : Collider {
+		public Vector3 center;
+		public float radius = 0.5f;
+		public float height = 2f;
+		[NonSerialized] bool grounded;
+		[NonSerialized] Vector3 lastVelocity;
+		[NonSerialized] CollisionFlags flags;
+		public bool isGrounded { get { return grounded; } }
+		public Vector3 velocity { get { return lastVelocity; } }
+		public CollisionFlags collisionFlags { get { return flags; } }
+		internal override Vector3 BoxCenter { get { return center; } }
+		internal override Vector3 BoxSize { get { float d = radius * 2f; return new Vector3(d, Mathf.Max(height, d), d); } }
+
+		public CollisionFlags Move(Vector3 motion) {
+			if (!Alive) { Debug.LogWarning("CharacterController.Move called on inactive controller"); return CollisionFlags.None; }
+			var t = transform;
+			Vector3 before = t.position;
+			t.position = before + motion;
+			float bottom = bounds.min.y;
+			grounded = bottom < 1E-04f;
+			if (grounded) t.position += new Vector3(0f, -bottom, 0f);
+			flags = grounded ? CollisionFlags.Below : CollisionFlags.None;
+			lastVelocity = Time.deltaTime > 0f ? (t.position - before) / Time.deltaTime : Vector3.zero;
+			return flags;
+		}
+	}
+
+	public class Rigidbody : Component {
+		public float mass = 1f;
+		public float drag;
+		public bool useGravity = true;
+		public bool isKinematic;
+		[field: NonSerialized] public Vector3 velocity { get; set; }
+		[NonSerialized] Vector3 accel, change;
+
+		public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddForce(new Vector3(x, y, z), mode); }
+		// Kept until the next physics step, as Unity does.
+		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) {
+			switch (mode) {
+				case ForceMode.Force: accel += force / mass; break;
+				case ForceMode.Acceleration: accel += force; break;
+				case ForceMode.Impulse: change += force / mass; break;
+				default: change += force; break;
+			}
+		}
+
+		internal void Integrate(float dt) {
+			if (!isKinematic) {
+				Vector3 v = velocity + accel * dt + change;
+				if (useGravity) v += Physics.gravity * dt;
+				v *= Mathf.Clamp01(1f - drag * dt);
+				transform.position += v * dt;
+				var col = GetComponent<Collider>();
+				float bottom = col != null && col.enabled ? col.bounds.min.y : transform.position.y;
+				if (bottom < 0f) {
+					transform.position += new Vector3(0f, -bottom, 0f);
+					if (v.y < 0f) v.y = 0f;
+				}
+				velocity = v;
+			}
+			accel = change = Vector3.zero;
+		}
+	}
+
+	public struct RaycastHit {
+		public Collider collider { get; internal set; }
+		public Vector3 point { get; internal set; }
+		public float distance { get; internal set; }
+		public Transform transform { get { return collider != null ? collider.transform : null; } }
+	}
+
+	public static class Physics {
+		public const int DefaultRaycastLayers = -5;
+		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
+		static HashSet<(int, int)> touching = new HashSet<(int, int)>();
+
+		internal static void Reset() { touching.Clear(); gravity = new Vector3(0f, -9.81f, 0f); }
+
+		public static bool Raycast(Vector3 origin, Vector3 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
+			return Raycast(origin, direction, out _, distance, layerMask);
+		}
+		// Nearest collider box the ray enters within distance; boxes holding the origin are not hit.
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
+			hitInfo = default(RaycastHit);
+			Vector3 d = direction.normalized;
+			float best = distance;
+			foreach (var c in Engine.comps.OfType<Collider>())
+				if (c.Alive && (layerMask & (1 << c.gameObject.layer)) != 0) {
+					float t = c.bounds.Enter(origin, d);
+					if (t >= 0f && t <= best) { best = t; hitInfo = new RaycastHit { collider = c, distance = t, point = origin + d * t }; }
+				}
+			return hitInfo.collider != null;
+		}
+
+		// Rigidbodies move; then each controller, and each collider under its object, gets OnTriggerEnter for every
+		// collider (outside that hierarchy, one of the two a trigger) it starts to overlap; the other object hears of the controller itself.
+		internal static void Simulate(float dt) {
+			foreach (var rb in Engine.comps.OfType<Rigidbody>().ToArray()) if (rb.live) rb.Integrate(dt);
+			var boxes = Engine.comps.OfType<Collider>().Where(c => c.Alive).Select(c => (c, b: c.bounds)).ToList();
+			var now = new HashSet<(int, int)>();
+			var enter = new List<(Collider, Collider)>();
+			foreach (var cc in boxes.Select(p => p.c).OfType<CharacterController>().ToList()) {
+				var owner = cc.transform;
+				foreach (var m in boxes.Where(p => p.c.transform.IsChildOf(owner)))
+					foreach (var o in boxes)
+						if ((m.c.isTrigger || o.c.isTrigger) && !o.c.transform.IsChildOf(owner) && m.b.Intersects(o.b)) {
+							var key = (m.c.GetInstanceID(), o.c.GetInstanceID());
+							if (now.Add(key) && !touching.Contains(key)) enter.Add((m.c, o.c));
+						}
+			}
+			touching = now;
+			foreach (var (m, o) in enter) {
+				if (m.destroyed || o.destroyed) continue;
+				Msg.Send(m.gameObject, "OnTriggerEnter", o, SendMessageOptions.DontRequireReceiver);
+				if (m is CharacterController) Msg.Send(o.gameObject, "OnTriggerEnter", m, SendMessageOptions.DontRequireReceiver);
+			}
+		}
+	}
+}
