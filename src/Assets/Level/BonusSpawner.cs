@@ -4,6 +4,7 @@ public class BonusSpawner : MonoBehaviour
 {
     public GameObject spawnPoint;
     public EtcDb etcDb;
+    private bool bonusPending;
 
 
 	// Use this for initialization
@@ -18,7 +19,7 @@ public class BonusSpawner : MonoBehaviour
 
         if(chance > 1)
         {
-            spawnBonus();
+            bonusPending = true;
         }
     }
 
@@ -26,6 +27,11 @@ public class BonusSpawner : MonoBehaviour
 	// Update is called once per frame
 	void Update () 
     {
+        if (bonusPending)
+        {
+            bonusPending = false;
+            spawnBonus();
+        }
 	
 	}
 

@@ -273,12 +273,12 @@ public class GameplayManager : Singleton<GameplayManager> {
             SpawnManager.Instance.Spawn(SectionType.Standard, ObstacleType.None);
             chapter.ChapterState = ChapterState.Free;
         } else {
-          if(chapter.SectionsSpawned < 4){
+          if(chapter.SectionsSpawned == 0){
+            SpawnManager.Instance.Spawn(SectionType.Start, ObstacleType.None);
+          }else if(chapter.SectionsSpawned < 4){
 			SpawnManager.Instance.Spawn(SectionType.Standard, ObstacleType.None);
 		  }else if(chapter.SectionsSpawned + 1 == chapter.SectionsToSpawn){
 		    SpawnManager.Instance.Spawn(SectionType.EndAny, ObstacleType.None);
-          }else if(chapter.SectionsSpawned == 0){
-            SpawnManager.Instance.Spawn(SectionType.Start, ObstacleType.None);
             }else if(!previousFree){
             SpawnManager.Instance.Spawn(SectionType.Standard, ObstacleType.None);
             nextRandom = randomCount;

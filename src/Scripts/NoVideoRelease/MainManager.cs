@@ -72,6 +72,7 @@ public class MainManager : Singleton<MainManager> {
 				PopupManager.Instance.CancelCountDown();
 			}else{
                 PopupManager.Instance.CancelCountDown();
+                SetTimeScale(0f);
                 GameplayManager.Instance.Pause();
 				WindowManager.Instance.Show(pauseWindow);
 

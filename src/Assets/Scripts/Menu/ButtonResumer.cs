@@ -41,6 +41,6 @@ using UnityEngine;
 
                 void Callback()
                 {
-                        StartCoroutine(WaitAndCallback(delay, () => {} ));
+                        gameHud.StartCoroutine(WaitAndCallback(delay, () => {} ));
                 }
         }

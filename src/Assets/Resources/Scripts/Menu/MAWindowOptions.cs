@@ -96,6 +96,7 @@ using UnityEngine;
                                 graphicsCheckbox1.isChecked = true;
                         }
                         
+                        soundCheckbox.isChecked = OptionsPrefs.SoundEnabled == 1;
                         username.text = GamePrefs.PlayerName;
                         startLevelLabel.text = OptionsPrefs.PlayedTutorial.ToString();
                 }
