@@ -41,13 +41,16 @@ public static class Unibiller {
 		initiatePurchase(GetPurchasableItemById(purchasableId));
 	}
 
+	// a store answers on a later frame, not inside the click that asked
 	public static void initiatePurchase(PurchasableItem item) {
-		if (completeNextPurchase) {
-			completeNextPurchase = false;
-			Raise(onPurchaseComplete, item);
-		} else {
-			Raise(onPurchaseFailed, item);
-		}
+		var handlers = completeNextPurchase ? onPurchaseComplete : onPurchaseFailed;
+		completeNextPurchase = false;
+		new UnityEngine.GameObject("Unibill answer").AddComponent<Answer>().raise = () => Raise(handlers, item);
+	}
+
+	class Answer : UnityEngine.MonoBehaviour {
+		public Action raise;
+		void Update() { raise(); Destroy(gameObject); }
 	}
 
 	// handlers of destroyed objects (from a scene since unloaded) are skipped
