@@ -11,7 +11,7 @@ public class Movement : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-		startPos = transform.position;
+		startPos = transform.localPosition;
 		timeCountdown = time;
 	}
 	
@@ -20,7 +20,7 @@ public class Movement : MonoBehaviour {
 		timeCountdown -= Time.deltaTime;
 		
 		if (timeCountdown < 0) {
-			transform.position = startPos;
+			transform.localPosition = startPos;
 			
 			timeCountdown = time + delay;
 		}

@@ -19,7 +19,7 @@ public static class GamePrefs
     {
         get
         {
-            var strGuid = PlayerPrefsWithChecksum.GetString(gamePrefix + playerGuidKey, string.Empty);
+            var strGuid = PlayerPrefsWithChecksum.GetString(gamePrefix + playerGuidKey, Guid.Empty.ToString());
             return new Guid(strGuid);
 
         }
