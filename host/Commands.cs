@@ -225,7 +225,8 @@ namespace HammerQuest.Host {
 			var level = SpawnManager.Instance.GetCurrentLevel();
 			sb.AppendLine("run: " + p.charState + " z " + F(pos.z) + " x " + F(pos.x) + " y " + F(pos.y) + (cc.isGrounded ? " grounded" : " in air") + (p.shield.activeSelf ? " shield" : "")
 				+ " height " + F(cc.height) + " speed " + F(p.movementSpeed.runSpeed) + " chapter " + (gm.chapter != null ? gm.chapter.ChapterNumber + 1 : 0)
-				+ (level != null ? " (" + level.Name + ")" : "") + " score " + gm.PlayerScore + " coins " + gm.Coins);
+				+ (level != null ? " (" + level.Name + ")" : "") + " score " + gm.PlayerScore + " coins " + gm.Coins
+				+ " anim " + string.Join("+", p.animation.Cast<AnimationState>().Where(a => a.enabled).Select(a => a.name)) + (p.hammerCollider.gameObject.activeSelf ? " hammer out" : ""));
 			var ahead = new List<(float dist, string text)>();
 			foreach (var c in Object.FindObjectsOfType<Collider>()) {
 				if (!c.enabled) continue;
@@ -239,6 +240,36 @@ namespace HammerQuest.Host {
 				ahead.Add((dist, name + " (" + tagged.tag + ") " + F(Mathf.Max(0f, dist)) + "m x " + F(b.min.x) + ".." + F(b.max.x) + " y " + F(b.min.y) + ".." + F(b.max.y)));
 			}
 			sb.AppendLine("ahead: " + (ahead.Count == 0 ? "nothing" : string.Join("; ", ahead.OrderBy(a => a.dist).Select(a => a.text))));
+			// the spawned sections standing now (SpawnStructure/Levels/level/pool/clone), by where they stand
+			var pieces = Object.FindObjectsOfType<Deactivator>().Select(d => d.transform).Where(t => t.parent.name != "Environments" && t.parent.parent != null && t.parent.parent.parent != null && t.parent.parent.parent.name == "Levels")
+				.OrderBy(t => t.position.z).Select(t => t.name + " z " + F(t.position.z) + (Mathf.Abs(t.localEulerAngles.y - 180f) < 1f ? " turned" : "")).ToList();
+			sb.AppendLine("sections: " + (pieces.Count == 0 ? "none" : string.Join("; ", pieces)));
+			// effects, coins and gems out now (SpawnStructure/Etc/etc/item/clone; chests are listed ahead)
+			var loose = Object.FindObjectsOfType<Deactivator>().Select(d => d.transform).Where(t => t.parent.parent != null && t.parent.parent.name == "etc" && !t.name.Contains("Chest"))
+				.Select(t => t.name + " z " + F(t.position.z) + " y " + F(t.position.y)).ToList();
+			if (loose.Count > 0) sb.AppendLine("out: " + string.Join("; ", loose));
+			// colours, curved offset (as the controller set it and as the shader got it), coin multiplier, fps counter, frame rate, footsteps, smash sound
+			Color fog = RenderSettings.fogColor, amb = RenderSettings.ambientLight;
+			var curved = CurvedShaderController.Instance;
+			Vector4 q = curved.Materials.Length > 0 ? curved.Materials[0].GetVector("_QOffset") : Vector4.zero;
+			var debug = Object.FindObjectOfType<DebugManager>();
+			sb.AppendLine("world: fog " + F(fog.r) + "," + F(fog.g) + "," + F(fog.b) + " ambient " + F(amb.r) + "," + F(amb.g) + "," + F(amb.b)
+				+ " offset " + F(curved.Offset.x * 1000f) + "," + F(curved.Offset.y * 1000f) + " shader " + F(q.x * 1000f) + "," + F(q.y * 1000f) + " (x1000) coins x" + gm.CoinMultiplier
+				+ " fps " + (debug != null && debug.fpsCounter.activeSelf ? "shown" : "hidden") + " frame rate " + Application.targetFrameRate
+				+ " steps " + (p.audio.isPlaying && p.audio.clip != null ? p.audio.clip.name : "quiet") + (SoundManager.Instance.smashSound.isPlaying ? " smash sound" : ""));
+			// environment props from 10 m behind to 60 m ahead: water scroll, moving props, animated obstacles (clip time and speed)
+			var props = new List<(float dist, string text)>();
+			foreach (var w in Object.FindObjectsOfType<Water>()) {
+				var uv = w.renderer.materials[w.materialIndex].GetTextureOffset(w.textureName);
+				props.Add((w.transform.position.z - pos.z, w.name + " uv " + F(uv.x) + "," + F(uv.y)));
+			}
+			foreach (var m in Object.FindObjectsOfType<Movement>()) props.Add((m.transform.position.z - pos.z, m.name + " z " + F(m.transform.position.z)));
+			foreach (var o in Object.FindObjectsOfType<AnimatedObstacle>()) {
+				var st = o.animation["clip"];
+				props.Add((o.transform.position.z - pos.z, o.name + (st == null ? "" : (st.speed > 0f ? " moving" : " still") + " t " + F(st.time))));
+			}
+			props = props.Where(pr => pr.dist > -10f && pr.dist < 60f).OrderBy(pr => pr.dist).ToList();
+			sb.AppendLine("props: " + (props.Count == 0 ? "none" : string.Join("; ", props.Select(pr => pr.text + " (" + F(pr.dist) + "m)"))));
 		}
 	}
 }

@@ -157,6 +157,11 @@ namespace HammerQuest.Host {
 			levelDb.levels = new List<Level> {
 				BuildLevel("Canal District", new Color(0.62f, 0.75f, 0.86f), new Color(0.55f, 0.55f, 0.6f), new Vector2(0.002f, -0.003f), etcDb),
 				BuildLevel("The Highlands", new Color(0.7f, 0.8f, 0.65f), new Color(0.6f, 0.62f, 0.5f), new Vector2(-0.003f, -0.002f), etcDb),
+				// the rest of the six chapters GameplayManager.ChapterCompleted names, so a banner's name is the level that spawns
+				BuildLevel("Dwarven Mines", new Color(0.2f, 0.17f, 0.15f), new Color(0.35f, 0.3f, 0.25f), new Vector2(0.001f, 0.002f), etcDb),
+				BuildLevel("Frozen Pass", new Color(0.85f, 0.9f, 0.95f), new Color(0.7f, 0.75f, 0.8f), new Vector2(0.003f, -0.001f), etcDb),
+				BuildLevel("Haunted Keep", new Color(0.25f, 0.22f, 0.35f), new Color(0.3f, 0.28f, 0.4f), new Vector2(-0.002f, 0.003f), etcDb),
+				BuildLevel("Treasure Vault", new Color(0.6f, 0.5f, 0.2f), new Color(0.65f, 0.55f, 0.3f), new Vector2(-0.001f, -0.003f), etcDb),
 			};
 
 			var player = BuildPlayer();
@@ -353,7 +358,7 @@ namespace HammerQuest.Host {
 			go.tag = "Player";
 			var cc = Add<CharacterController>(go);
 			cc.height = 0.75f;
-			cc.radius = 0.3f;
+			cc.radius = 0.15f; // the slide height (0.3, centre 0.15) keeps the feet on the ground only with a radius of at most 0.15
 			cc.center = new Vector3(0f, 0.375f, 0f);
 			// clips as the model's import held them; the swings switch the hammer collider on and off, the run clip steps twice a loop
 			Anim(go,
@@ -606,6 +611,8 @@ namespace HammerQuest.Host {
 			var chest = Mesh("Iron Chest", obstacles, new Material("Iron Chest")).At(0f, 0f, 280f);
 			Box("Trigger", chest.transform, "Chest", 0f, 0f, new Vector3(2f, 1.5f, 1.5f));
 			Add<TutorialEnd>(Box("TutorialEnd", area.transform, "Untagged", 0f, 300f, lane));
+			// the tutorial's level end: 10 m before it (z 290, where GameplayManager.Spawn stops holding sections back) chapter 0 completes: "Canal District", Chapter 1
+			Add<LevelEndTrigger>(Obj("LevelEndTrigger", area.transform).At(0f, 0f, 300f));
 			return tutorial;
 		}
 

@@ -24,6 +24,10 @@ public sealed class GameServer : IDisposable {
 	readonly Thread thread;
 	readonly string key, motd;
 	readonly List<Player> players = new List<Player>();
+	readonly List<string> received = new List<string>();
+
+	// what the server received, in order, for tests to check: "METHOD /path body"
+	public List<string> Received { get { lock (received) return received.ToList(); } }
 
 	public int Port { get; private set; }
 	public string Url { get { return "http://127.0.0.1:" + Port + "/"; } }
@@ -77,6 +81,7 @@ public sealed class GameServer : IDisposable {
 		var request = ctx.Request;
 		string body;
 		using (var reader = new StreamReader(request.InputStream, Encoding.UTF8)) body = reader.ReadToEnd();
+		lock (received) received.Add(request.HttpMethod + " " + request.Url.AbsolutePath + (body.Length > 0 ? " " + body : ""));
 		var parts = request.Url.AbsolutePath.Trim('/').Split('/');
 		string answer;
 		if (parts.Length == 2 && parts[0].Equals("home", StringComparison.OrdinalIgnoreCase) && parts[1].Equals("getmotd", StringComparison.OrdinalIgnoreCase)) {

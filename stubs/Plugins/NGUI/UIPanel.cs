@@ -12,7 +12,9 @@ public class UIPanel : MonoBehaviour {
 	public UIDrawCall.Clipping clipping = UIDrawCall.Clipping.None;
 	// x, y: centre of the clip area; z, w: its size
 	public Vector4 clipRange;
-	public float alpha = 1f;
+	// NGUI keeps a panel's alpha within 0..1
+	[SerializeField] float mAlpha = 1f;
+	public float alpha { get { return mAlpha; } set { mAlpha = Mathf.Clamp01(value); } }
 }
 
 public class UIDrawCall : MonoBehaviour {
