@@ -21,7 +21,6 @@ namespace UnityEngine {
 		readonly List<AnimationEvent> list = new List<AnimationEvent>();
 		// Stand-in: settable here, as the clip's data would give it.
 		public float length { get; set; }
-		public float frameRate = 60f;
 		public WrapMode wrapMode;
 		public AnimationEvent[] events {
 			get { return list.ToArray(); }
@@ -50,10 +49,6 @@ namespace UnityEngine {
 		}
 
 		public float length { get { return clip.length; } }
-		public float normalizedTime {
-			get { return length > 0f ? time / length : 0f; }
-			set { time = value * length; }
-		}
 		public void AddMixingTransform(Transform mix) { AddMixingTransform(mix, true); }
 		public void AddMixingTransform(Transform mix, bool recursive) { if (mix != null) mixing.Add(mix); }
 
@@ -110,8 +105,6 @@ namespace UnityEngine {
 
 		public AnimationState this[string name] { get { return States.FirstOrDefault(s => s.name == name); } }
 		public IEnumerator GetEnumerator() { return States.ToArray().GetEnumerator(); }
-		public int GetClipCount() { return States.Count; }
-		public AnimationClip GetClip(string name) { return this[name]?.clip; }
 
 		public void AddClip(AnimationClip clip, string newName) {
 			int i = names.IndexOf(newName);
@@ -146,8 +139,6 @@ namespace UnityEngine {
 		public void Stop(string name) { this[name]?.Stop(); }
 		public void Rewind() { foreach (var s in States) s.time = 0f; }
 		public void Rewind(string name) { var s = this[name]; if (s != null) s.time = 0f; }
-		// Applies the states' current times to the pose; headless there is no pose to change.
-		public void Sample() { }
 
 		internal override void EngineEnable() { if (playAutomatically && clip != null) Play(clip.name); }
 		internal void Advance(float dt) { foreach (var s in States.ToArray()) if (s.enabled) s.Advance(dt); }

@@ -153,7 +153,6 @@ namespace UnityEngine {
 		static float scale = 1f;
 		public static float timeScale { get { return scale; } set { scale = Mathf.Max(0f, value); } }
 		public static float deltaTime { get; private set; } = Frame;
-		public static float fixedDeltaTime { get { return Frame * scale; } }
 		public static float unscaledDeltaTime { get { return Frame; } }
 		static double now, sinceLoad, real;
 		public static float time { get { return (float)now; } }

@@ -28,10 +28,8 @@ namespace UnityEngine {
 
 		public static Touch[] touches { get { return (Touch[])current.Clone(); } }
 		public static int touchCount { get { return current.Length; } }
-		public static Touch GetTouch(int index) { return current[index]; }
 		public static Vector3 acceleration { get; private set; }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-		public static bool GetKey(KeyCode key) { return down.Contains(key); }
 
 		// Stand-in feeding API: touches and key presses count for the next frame only; the tilt stays.
 		public static void SetTouches(params Touch[] t) { current = t ?? new Touch[0]; }

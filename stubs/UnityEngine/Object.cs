@@ -51,7 +51,6 @@ namespace UnityEngine {
 
 		public static void Destroy(Object obj) { Engine.Destroy(obj); }
 		public static void Destroy(Object obj, float t) { if (t > 0f) Engine.DestroyLater(obj, Time.time + t); else Engine.Destroy(obj); }
-		public static void DestroyImmediate(Object obj) { Engine.Destroy(obj); }
 
 		public static Object FindObjectOfType(Type type) { return Engine.Find(type).FirstOrDefault(); }
 		public static T FindObjectOfType<T>() where T : Object { return Engine.Find(typeof(T)).OfType<T>().FirstOrDefault(); }
@@ -220,7 +219,6 @@ namespace UnityEngine {
 			get { return on; }
 			set { if (on == value) return; on = value; Engine.SyncComp(this); }
 		}
-		public bool isActiveAndEnabled { get { return live; } }
 		internal override bool Enabled { get { return on; } }
 	}
 

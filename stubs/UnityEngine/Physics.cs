@@ -65,7 +65,6 @@ namespace UnityEngine {
 		[NonSerialized] CollisionFlags flags;
 		public bool isGrounded { get { return grounded; } }
 		public Vector3 velocity { get { return lastVelocity; } }
-		public CollisionFlags collisionFlags { get { return flags; } }
 		internal override Vector3 BoxCenter { get { return center; } }
 		internal override Vector3 BoxSize { get { float d = radius * 2f; return new Vector3(d, Mathf.Max(height, d), d); } }
 

@@ -125,11 +125,6 @@ namespace Boomlagoon.JSON {
 			return v != null && v.Type == JSONValueType.Number ? v.Number : double.NaN;
 		}
 
-		public bool GetBoolean(string key) {
-			var v = GetValue(key);
-			return v != null && v.Type == JSONValueType.Boolean && v.Boolean;
-		}
-
 		public JSONObject GetObject(string key) {
 			var v = GetValue(key);
 			return v != null && v.Type == JSONValueType.Object ? v.Obj : null;
