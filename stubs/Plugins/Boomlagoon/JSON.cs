@@ -69,8 +69,6 @@ namespace Boomlagoon.JSON {
 		readonly List<JSONValue> values = new List<JSONValue>();
 
 		public void Add(JSONValue value) { values.Add(value); }
-		public int Length { get { return values.Count; } }
-		public JSONValue this[int index] { get { return values[index]; } set { values[index] = value; } }
 		public IEnumerator<JSONValue> GetEnumerator() { return values.GetEnumerator(); }
 		IEnumerator IEnumerable.GetEnumerator() { return values.GetEnumerator(); }
 
@@ -104,11 +102,6 @@ namespace Boomlagoon.JSON {
 
 		public void Add(string key, JSONValue value) { values[key] = value; }
 		public bool ContainsKey(string key) { return values.ContainsKey(key); }
-
-		public JSONValue this[string key] {
-			get { return GetValue(key); }
-			set { values[key] = value; }
-		}
 
 		public JSONValue GetValue(string key) {
 			JSONValue value;

@@ -2,8 +2,6 @@
 using UnityEngine;
 
 public class UICheckbox : MonoBehaviour {
-	public static UICheckbox current;
-
 	public UISprite checkSprite;
 	public bool startsChecked = true;
 	public Transform radioButtonRoot;
@@ -44,8 +42,6 @@ public class UICheckbox : MonoBehaviour {
 		}
 		mChecked = state;
 		if (checkSprite != null) checkSprite.alpha = state ? 1f : 0f;
-		current = this;
 		if (eventReceiver != null && !string.IsNullOrEmpty(functionName)) eventReceiver.SendMessage(functionName, mChecked, SendMessageOptions.DontRequireReceiver);
-		current = null;
 	}
 }

@@ -19,26 +19,12 @@ public class UIEventListener : MonoBehaviour {
 }
 
 public class UIButtonMessage : MonoBehaviour {
-	public enum Trigger { OnClick, OnPress, OnRelease }
-
 	public GameObject target;
 	public string functionName;
-	public Trigger trigger = Trigger.OnClick;
-	public bool includeChildren;
 
-	void OnClick() { if (enabled && trigger == Trigger.OnClick) Send(); }
-
-	void OnPress(bool isPressed) {
-		if (enabled && ((isPressed && trigger == Trigger.OnPress) || (!isPressed && trigger == Trigger.OnRelease))) Send();
-	}
-
-	void Send() {
-		if (string.IsNullOrEmpty(functionName)) return;
+	void OnClick() {
+		if (!enabled || string.IsNullOrEmpty(functionName)) return;
 		if (target == null) target = gameObject;
-		if (includeChildren) {
-			foreach (var t in target.GetComponentsInChildren<Transform>()) t.gameObject.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
-		} else {
-			target.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
-		}
+		target.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
 	}
 }

@@ -9,29 +9,10 @@ public class UIGrid : MonoBehaviour {
 	public int maxPerLine;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
-	public bool repositionNow;
 	public bool sorted;
 	public bool hideInactive = true;
 
-	bool mStarted;
-
-	void Start() {
-		mStarted = true;
-		Reposition();
-	}
-
-	void Update() {
-		if (repositionNow) {
-			repositionNow = false;
-			Reposition();
-		}
-	}
-
 	public void Reposition() {
-		if (!mStarted) {
-			repositionNow = true;
-			return;
-		}
 		var list = new List<Transform>();
 		foreach (Transform t in transform) {
 			if (!hideInactive || t.gameObject.activeSelf) list.Add(t);

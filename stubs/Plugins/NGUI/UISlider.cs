@@ -2,8 +2,6 @@
 using UnityEngine;
 
 public class UISlider : MonoBehaviour {
-	public static UISlider current;
-
 	public Transform thumb;
 	public Vector2 fullSize = new Vector2(200f, 20f);
 	public GameObject eventReceiver;
@@ -29,8 +27,6 @@ public class UISlider : MonoBehaviour {
 			var pos = thumb.localPosition;
 			thumb.localPosition = new Vector3(fullSize.x * val, pos.y, pos.z);
 		}
-		current = this;
 		if (eventReceiver != null && !string.IsNullOrEmpty(functionName)) eventReceiver.SendMessage(functionName, val, SendMessageOptions.DontRequireReceiver);
-		current = null;
 	}
 }
