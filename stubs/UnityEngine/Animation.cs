@@ -5,16 +5,11 @@ using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine {
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, ClampForever = 8 }
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
 
 	public sealed class AnimationEvent {
 		public float time;
 		public string functionName;
-		public string stringParameter;
-		public float floatParameter;
-		public int intParameter;
-		public Object objectReferenceParameter;
 	}
 
 	public sealed class AnimationClip : Object {
@@ -37,7 +32,6 @@ namespace UnityEngine {
 		public float time;
 		public float speed = 1f;
 		public int layer;
-		public float weight;
 		public bool enabled;
 		public WrapMode wrapMode;
 
@@ -58,13 +52,12 @@ namespace UnityEngine {
 		internal void Advance(float dt) {
 			float step = dt * speed, len = length, from = time, to = from + step;
 			if (step == 0f) return;
-			var mode = wrapMode != WrapMode.Default ? wrapMode : owner.wrapMode;
 			var crossed = new List<AnimationEvent>();
 			var evs = clip.events.OrderBy(e => e.time).ToList();
 			Action<float, float, bool> pass = (a, b, end) => crossed.AddRange(step > 0f
 				? evs.Where(e => e.time >= a && (e.time < b || end && e.time <= b))
 				: evs.Where(e => e.time <= a && (e.time > b || end && e.time >= b)).Reverse());
-			if (mode == WrapMode.Loop) {
+			if (wrapMode == WrapMode.Loop) {
 				if (len <= 0f) return;
 				while (to >= len) { pass(from, len, false); from = 0f; to -= len; }
 				while (to < 0f) { pass(from, 0f, false); from = len; to += len; }
@@ -73,8 +66,7 @@ namespace UnityEngine {
 			} else if (to >= len || to <= 0f) {
 				float edge = to >= len ? len : 0f;
 				if (from != edge) pass(from, edge, true);
-				if (mode == WrapMode.ClampForever) time = edge;
-				else Stop();
+				Stop();
 			} else {
 				pass(from, to, false);
 				time = to;
@@ -86,7 +78,6 @@ namespace UnityEngine {
 	public sealed class Animation : Behaviour, IEnumerable {
 		public AnimationClip clip;
 		public bool playAutomatically = true;
-		public WrapMode wrapMode;
 		[SerializeField] List<AnimationClip> clips = new List<AnimationClip>();
 		[SerializeField] List<string> names = new List<string>();
 		[NonSerialized] List<AnimationState> states;
@@ -118,27 +109,21 @@ namespace UnityEngine {
 		public bool isPlaying { get { return States.Any(s => s.enabled); } }
 		public bool IsPlaying(string name) { var s = this[name]; return s != null && s.enabled; }
 
-		public bool Play() { return Play(PlayMode.StopSameLayer); }
-		public bool Play(PlayMode mode) { return clip != null && Play(clip.name, mode); }
-		public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
-		// Plays without rewinding a state that already plays; stops the others of its layer (or all).
-		public bool Play(string animation, PlayMode mode) {
+		public bool Play() { return clip != null && Play(clip.name); }
+		// Plays without rewinding a state that already plays; stops the others of its layer.
+		public bool Play(string animation) {
 			var s = this[animation];
 			if (s == null) { Debug.LogWarning("The animation state " + animation + " could not be played because it couldn't be found!"); return false; }
-			foreach (var o in States) if (o != s && (mode == PlayMode.StopAll || o.layer == s.layer)) o.Stop();
+			foreach (var o in States) if (o != s && o.layer == s.layer) o.Stop();
 			s.enabled = true;
-			s.weight = 1f;
 			return true;
 		}
 		// Without blending here: the fade ends at once.
 		public void CrossFade(string animation) { Play(animation); }
 		public void CrossFade(string animation, float fadeLength) { Play(animation); }
-		public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
 
 		public void Stop() { foreach (var s in States) s.Stop(); }
 		public void Stop(string name) { this[name]?.Stop(); }
-		public void Rewind() { foreach (var s in States) s.time = 0f; }
-		public void Rewind(string name) { var s = this[name]; if (s != null) s.time = 0f; }
 
 		internal override void EngineEnable() { if (playAutomatically && clip != null) Play(clip.name); }
 		internal void Advance(float dt) { foreach (var s in States.ToArray()) if (s.enabled) s.Advance(dt); }

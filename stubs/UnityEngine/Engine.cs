@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine: the player loop (scene load, life cycle, frames), Time, messages, Debug, Application, SystemInfo, Screen, plain and headless.
+// Stand-in for Unity's UnityEngine: the player loop (scene load, life cycle, frames), Time, messages, Debug, Application, SystemInfo, plain and headless.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -167,7 +167,8 @@ namespace UnityEngine {
 			sinceLoad += deltaTime;
 			real += Frame;
 		}
-		internal static void Reset() { scale = 1f; deltaTime = Frame; now = sinceLoad = 0; }
+		// a new start of the player: every clock from zero
+		internal static void Reset() { scale = 1f; deltaTime = Frame; now = sinceLoad = real = 0; frameCount = 0; }
 	}
 
 	// Finds and calls script messages by name: private too, also declared in base classes; cached per type.
@@ -199,8 +200,6 @@ namespace UnityEngine {
 		}
 
 		internal static object Convert(object value, Type type) {
-			if (value is AnimationEvent e && type != typeof(AnimationEvent))
-				value = type == typeof(string) ? e.stringParameter : type == typeof(float) ? e.floatParameter : type == typeof(int) ? (object)e.intParameter : e.objectReferenceParameter;
 			if (value == null) return type.IsValueType ? Activator.CreateInstance(type) : null;
 			if (type.IsInstanceOfType(value)) return value;
 			return type.IsEnum ? Enum.ToObject(type, value) : System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
@@ -232,11 +231,8 @@ namespace UnityEngine {
 
 	public static class Debug {
 		public static void Log(object message) { Console.Error.WriteLine(message); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
 	}
 
@@ -252,11 +248,5 @@ namespace UnityEngine {
 			get { return id ?? (id = Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName))).ToLowerInvariant()); }
 			set { id = value; }
 		}
-	}
-
-	public static class Screen {
-		// Stand-in: a phone screen in landscape; settable by the host.
-		public static int width { get; set; } = 960;
-		public static int height { get; set; } = 640;
 	}
 }

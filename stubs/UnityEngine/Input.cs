@@ -4,13 +4,8 @@ using System.Collections.Generic;
 namespace UnityEngine {
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
-	public enum KeyCode {
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-		Mouse0 = 323, Mouse1, Mouse2
-	}
+	// the keys the game reads (and A, one it does not), with Unity's codes
+	public enum KeyCode { Space = 32, A = 97, C = 99, F = 102, Mouse0 = 323, Mouse1 = 324 }
 
 	// Stand-in: settable, so the host can make the touches it feeds.
 	public struct Touch {

@@ -5,7 +5,6 @@ using System.Linq;
 
 namespace UnityEngine {
 	[Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
 
 	public class Collider : Component {
 		public bool enabled = true;
@@ -34,25 +33,12 @@ namespace UnityEngine {
 		internal override Vector3 BoxSize { get { return size; } }
 	}
 
-	public class SphereCollider : Collider {
-		public Vector3 center;
-		public float radius = 0.5f;
-		internal override Vector3 BoxCenter { get { return center; } }
-		internal override Vector3 BoxSize { get { return Vector3.one * radius * 2f; } }
-	}
-
 	public class CapsuleCollider : Collider {
 		public Vector3 center;
 		public float radius = 0.5f;
 		public float height = 2f;
-		public int direction = 1;
 		internal override Vector3 BoxCenter { get { return center; } }
-		internal override Vector3 BoxSize {
-			get {
-				float d = radius * 2f, l = Mathf.Max(height, d);
-				return direction == 0 ? new Vector3(l, d, d) : direction == 2 ? new Vector3(d, d, l) : new Vector3(d, l, d);
-			}
-		}
+		internal override Vector3 BoxSize { get { float d = radius * 2f; return new Vector3(d, Mathf.Max(height, d), d); } }
 	}
 
 	// An upright capsule that moves only when told and stands on the ground plane.
@@ -84,38 +70,23 @@ namespace UnityEngine {
 
 	public class Rigidbody : Component {
 		public float mass = 1f;
-		public float drag;
-		public bool useGravity = true;
-		public bool isKinematic;
 		[field: NonSerialized] public Vector3 velocity { get; set; }
-		[NonSerialized] Vector3 accel, change;
+		[NonSerialized] Vector3 accel;
 
-		public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddForce(new Vector3(x, y, z), mode); }
-		// Kept until the next physics step, as Unity does.
-		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) {
-			switch (mode) {
-				case ForceMode.Force: accel += force / mass; break;
-				case ForceMode.Acceleration: accel += force; break;
-				case ForceMode.Impulse: change += force / mass; break;
-				default: change += force; break;
-			}
-		}
+		// Kept until the next physics step, as Unity does (ForceMode.Force).
+		public void AddForce(Vector3 force) { accel += force / mass; }
 
 		internal void Integrate(float dt) {
-			if (!isKinematic) {
-				Vector3 v = velocity + accel * dt + change;
-				if (useGravity) v += Physics.gravity * dt;
-				v *= Mathf.Clamp01(1f - drag * dt);
-				transform.position += v * dt;
-				var col = GetComponent<Collider>();
-				float bottom = col != null && col.enabled ? col.bounds.min.y : transform.position.y;
-				if (bottom < 0f) {
-					transform.position += new Vector3(0f, -bottom, 0f);
-					if (v.y < 0f) v.y = 0f;
-				}
-				velocity = v;
+			Vector3 v = velocity + (accel + Physics.gravity) * dt;
+			transform.position += v * dt;
+			var col = GetComponent<Collider>();
+			float bottom = col != null && col.enabled ? col.bounds.min.y : transform.position.y;
+			if (bottom < 0f) {
+				transform.position += new Vector3(0f, -bottom, 0f);
+				if (v.y < 0f) v.y = 0f;
 			}
-			accel = change = Vector3.zero;
+			velocity = v;
+			accel = Vector3.zero;
 		}
 	}
 
@@ -133,9 +104,6 @@ namespace UnityEngine {
 
 		internal static void Reset() { touching.Clear(); gravity = new Vector3(0f, -9.81f, 0f); }
 
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
-			return Raycast(origin, direction, out _, distance, layerMask);
-		}
 		// Nearest collider box the ray enters within distance; boxes holding the origin are not hit.
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
 			hitInfo = default(RaycastHit);

@@ -30,28 +30,19 @@ namespace UnityEngine {
 	public class Camera : Behaviour {
 		public int cullingMask = -1;
 		public float farClipPlane = 1000f;
-		public float depth;
 		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-		public static Camera main {
-			get { foreach (var c in FindObjectsOfType<Camera>()) if (c.enabled && c.CompareTag("MainCamera")) return c; return null; }
-		}
 	}
 
 	public class Light : Behaviour {
 		public LightShadows shadows;
-		public float range = 10f;
-		public Color color = Color.white;
 	}
 
 	public static class RenderSettings {
-		public static bool fog;
 		public static Color fogColor;
-		public static float fogDensity, fogStartDistance, fogEndDistance;
+		public static float fogStartDistance, fogEndDistance;
 		public static Color ambientLight;
 		internal static void Reset() {
-			fog = false;
 			fogColor = ambientLight = new Color(0.5f, 0.5f, 0.5f);
-			fogDensity = 0.01f;
 			fogStartDistance = 0f;
 			fogEndDistance = 300f;
 		}
@@ -65,20 +56,16 @@ namespace UnityEngine {
 
 	public class AudioListener : Behaviour {
 		public static float volume = 1f;
-		public static bool pause;
 	}
 
 	// Plays for the clip's length on real time (or until stopped when looping); nothing is heard.
 	public class AudioSource : Behaviour {
 		public AudioClip clip;
-		public float volume = 1f;
 		public float pitch = 1f;
-		public bool loop, mute;
+		public bool loop;
 		public bool playOnAwake = true;
 		[System.NonSerialized] bool playing;
 		[System.NonSerialized] float startedAt;
-		// Stand-in: how often Play/PlayOneShot started a clip here.
-		[System.NonSerialized] public int playCount;
 
 		public bool isPlaying {
 			get { return playing && clip != null && (loop || (Time.realtimeSinceStartup - startedAt) * Mathf.Abs(pitch) < clip.length); }
@@ -87,11 +74,8 @@ namespace UnityEngine {
 			if (clip == null) return;
 			playing = true;
 			startedAt = Time.realtimeSinceStartup;
-			playCount++;
 		}
 		public void Stop() { playing = false; }
-		public void Pause() { playing = false; }
-		public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f) { if (oneShot != null) playCount++; }
 		internal override void EngineEnable() { if (playOnAwake) Play(); }
 		internal override void EngineDisable() { Stop(); }
 	}
@@ -100,20 +84,13 @@ namespace UnityEngine {
 	public class ParticleSystem : Component {
 		public float emissionRate = 10f;
 		public float startSpeed = 5f;
-		public float duration = 5f;
-		public bool loop = true;
-		public bool playOnAwake = true;
 		[System.NonSerialized] bool playing;
-		[System.NonSerialized] float startedAt;
 
-		public bool isPlaying { get { return playing && (loop || Time.time - startedAt < duration); } }
-		public void Play(bool withChildren = true) {
-			foreach (var p in withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this }) { p.playing = true; p.startedAt = Time.time; }
-		}
-		public void Stop(bool withChildren = true) {
-			foreach (var p in withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this }) p.playing = false;
-		}
-		internal override void EngineEnable() { if (playOnAwake) Play(false); }
-		internal override void EngineDisable() { playing = false; }
+		// an effect plays when it is switched on (play on awake) and stops when switched off
+		public bool isPlaying { get { return playing; } }
+		public void Play() { playing = true; }
+		public void Stop() { playing = false; }
+		internal override void EngineEnable() { Play(); }
+		internal override void EngineDisable() { Stop(); }
 	}
 }

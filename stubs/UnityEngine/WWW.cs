@@ -6,22 +6,19 @@ using System.Text;
 using System.Threading.Tasks;
 
 namespace UnityEngine {
-	public sealed class WWW : IDisposable {
+	public sealed class WWW {
 		static readonly HttpClient client = new HttpClient(new SocketsHttpHandler { UseProxy = false }) { Timeout = TimeSpan.FromSeconds(5) };
 
-		public string url { get; private set; }
 		public byte[] bytes { get; private set; } = new byte[0];
 		public string error { get; private set; }
 		public bool isDone { get; private set; }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
 
-		public WWW(string url) : this(url, null, null) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		// Finished when the constructor returns; error holds the failure or a non-2xx status.
 		public WWW(string url, byte[] postData, Hashtable headers) {
-			this.url = url;
 			try {
 				var request = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, url);
+				request.Headers.ConnectionClose = true; // each WWW is a request of its own; no connection is kept for the next
 				if (postData != null) {
 					request.Content = new ByteArrayContent(postData);
 					request.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
@@ -44,7 +41,5 @@ namespace UnityEngine {
 			}
 			isDone = true;
 		}
-
-		public void Dispose() { }
 	}
 }
