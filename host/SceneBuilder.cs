@@ -134,8 +134,17 @@ namespace HammerQuest.Host {
 		static GameObject Fence(string name, Transform parent, float z, float bottom, float height) {
 			var f = Obj(name, parent).At(0f, 0f, z);
 			f.tag = "Fence";
-			Add<MeshRenderer>(Box("Planks", f.transform, "Untagged", 0f, 0f, new Vector3(8f, height, 0.4f), bottom)).material = curved[1];
+			Add<MeshRenderer>(Box("Planks", f.transform, "Untagged", 0f, 0f, new Vector3(12f, height, 0.4f), bottom)).material = curved[1];
 			return f;
+		}
+
+		// solid walls along both sides of the track, at the water's edges, from local z on for length
+		static void Sides(Transform parent, float z, float length) {
+			foreach (float x in new[] { -6f, 6f }) {
+				var b = Add<BoxCollider>(Obj("Side", parent).At(x, 0f, z + length / 2f));
+				b.size = new Vector3(1f, 3f, length);
+				b.center = new Vector3(0f, 1.5f, 0f);
+			}
 		}
 
 		static GameObject Water(Transform parent, float z, float length) {
@@ -165,6 +174,10 @@ namespace HammerQuest.Host {
 			};
 
 			var player = BuildPlayer();
+			// the run's start: ground and sides from behind the hero to where the first section after the tutorial stands (z 430)
+			var start = Obj("StartArea", null);
+			Mesh("Ground", start.transform, curved[0]);
+			Sides(start.transform, -30f, 460f);
 
 			// camera rig, sky boxes, light
 			var rig = Comp<CameraManager>("CameraRig", null);
@@ -218,7 +231,7 @@ namespace HammerQuest.Host {
 			spawn.standardDisplacement = new Vector3(0f, 0f, 5f);
 
 			// UI
-			var ui = Obj("UI Root", null).At(0f, 1000f, 0f).transform; // far above the world, so no UI collider meets the player
+			var ui = Obj("UI Root", null).At(0f, 5000f, 0f).transform; // far above the world, so no UI collider meets the player
 			ui.gameObject.layer = 8;
 			var windows = Comp<WindowManager>("Windows", ui).transform;
 			var welcome = Window<MAWindowWelcome>("Welcome", windows);
@@ -518,6 +531,7 @@ namespace HammerQuest.Host {
 			Section Sec(string suffix, bool canRotate = true) {
 				var go = Obj(name + "_" + suffix, root);
 				Mesh("Ground", go.transform, curved[0]);
+				Sides(go.transform, -2.5f, 45f); // over the 5 m gaps between sections too
 				return new Section { Original = go, Displacement = new Vector3(0f, 0f, 40f), CanRotate = canRotate, UsesRandomEnvironment = true,
 					NextSections = new List<SectionTwo>(), UseWhenRotated = new SectionTwo() };
 			}

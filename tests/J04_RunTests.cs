@@ -66,6 +66,9 @@ public class J04_RunTests {
 			Assert.True(P.animation.IsPlaying("Slag2") && P.hammerCollider.gameObject.activeSelf);
 			game.Run("tilt 0.05", "wait 0.5");
 			Assert.InRange(P.transform.position.x, 3f, 4f); // 0.05 x sensitivity 10 x strafe 14 m/s for 0.5 s
+			game.Run("tilt 1", "wait 2");
+			Assert.Equal(5.35f, P.transform.position.x, 2); // stopped by the track's side (x 5.5) and still running
+			Assert.Equal(Player.CharState.ALIVE, P.charState);
 		}
 	}
 
