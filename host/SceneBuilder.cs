@@ -181,7 +181,7 @@ namespace HammerQuest.Host {
 
 			// camera rig, sky boxes, light
 			var rig = Comp<CameraManager>("CameraRig", null);
-			rig.transform.position = new Vector3(0f, 2f, -4f);
+			rig.transform.position = new Vector3(0f, 2f, -29f);
 			rig.target = player.transform.Find("CameraTarget");
 			var mainCam = Comp<Camera>("Main Camera", rig.transform);
 			mainCam.tag = "MainCamera";
@@ -415,6 +415,7 @@ namespace HammerQuest.Host {
 			skin.material = new Material("Warrior-Default");
 			p.skin = skin;
 			p.particles = Comp<ParticleSystem>("Particles", go.transform);
+			go.transform.position = new Vector3(0f, 0f, -25f); // the run's start, behind a later run's first chest (z -15)
 			return p;
 		}
 

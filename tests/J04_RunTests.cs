@@ -10,7 +10,7 @@ public class J04_RunTests {
 	static float Z { get { return P.transform.position.z; } }
 	static string Text(string path) { return TestGame.Find(path).GetComponent<UILabel>().text; }
 
-	// a registered player's run, tutorial skipped as the Options window does, a second in
+	// a registered player's run, tutorial skipped as the Options window does, past z 0 (the hero starts at z -25)
 	static TestGame Started(string armour = null) {
 		var game = new TestGame();
 		game.Register();
@@ -20,7 +20,7 @@ public class J04_RunTests {
 			ArmoryPrefs.Instance.AddArmor(a);
 			ArmoryPrefs.Instance.SetCurrentArmor(a.Id);
 		}
-		game.Run("tap StartMenu/Play", "wait 1");
+		game.Run("tap StartMenu/Play", "wait 2.7");
 		return game;
 	}
 
@@ -46,6 +46,7 @@ public class J04_RunTests {
 			Assert.Equal(Player.CharState.ALIVE, P.charState);
 			Assert.True(TestGame.Find("Windows/HUD") != null && Z > 10f);
 			Assert.Equal(Gm.PlayerScore.ToString("#,##0"), Text("HUD/Score"));
+			Assert.InRange(Gm.PlayerScore, 1500, 2500); // counted from the hero's start, a frame's run at a time
 			Assert.Contains(Sections(), s => s.position.z > Z + 20f && s.parent.parent.name == "Canal District");
 			float first = Sections().Min(s => s.position.z);
 			int score = Gm.PlayerScore;
@@ -132,7 +133,7 @@ public class J04_RunTests {
 	public void FirstRun_WaterKills_RetryTutorialSlowsGivesEnergyRestoresAndEnds() {
 		using (var game = new TestGame()) {
 			game.Register();
-			game.Run("tap StartMenu/Play", "wait 5");
+			game.Run("tap StartMenu/Play", "wait 7");
 			Assert.NotNull(TestGame.Find("Windows/GameOver"));
 			Assert.InRange(Z, 55f, 61f); // the water, not jumped
 			game.Run("tap GameOver/Retry");

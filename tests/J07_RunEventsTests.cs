@@ -34,7 +34,7 @@ public class J07_RunEventsTests {
 
 	[Fact]
 	public void J07_ChestsPickedUpShowBannerAndAreStoredAtGameOver() {
-		using (var game = Play(seed: 3)) {
+		using (var game = Play(seed: 49)) {
 			var seen = new List<string>();
 			string last = null;
 			for (int i = 0; i < 1000 && TestGame.Find("GameOver") == null; i++) {
@@ -48,10 +48,13 @@ public class J07_RunEventsTests {
 				Assert.DoesNotContain(Object.FindObjectsOfType<Collider>(), c => c.tag == "Chest" && c.bounds.max.z < P.transform.position.z - 1f);
 				last = now;
 			}
-			// chapter start chests (Rusty, then Iron), a bonus section's Rare chest three times: one pooled clone used again each time
-			Assert.Equal(new[] { "Rusty Chest ", "Treasure Chest ~~~", "Iron Chest ~", "Treasure Chest ~~~", "Treasure Chest ~~~" }, seen);
+			// chapter start chests (Rusty, then Iron), a bonus section's Rare chest twice: one pooled clone used again each time
+			Assert.Equal(new[] { "Rusty Chest ", "Treasure Chest ~~~", "Iron Chest ~", "Treasure Chest ~~~" }, seen);
 			Assert.Equal(1, SpawnManager.Instance.etcDb.GetEtc("Rare Chest").parent.childCount);
-			Assert.Equal(new[] { ChestType.Rusty, ChestType.Iron, ChestType.Rare, ChestType.Rare, ChestType.Rare }.OrderBy(c => c), ArmoryPrefs.GetChests().OrderBy(c => c));
+			Assert.Equal(new[] { ChestType.Rusty, ChestType.Iron, ChestType.Rare, ChestType.Rare }.OrderBy(c => c), ArmoryPrefs.GetChests().OrderBy(c => c));
+			// a later run: its first section stands at z 0, so its start chest at z -15, ahead of the hero's start (z -25)
+			game.Run("tap GameOver/Menu", "wait 1", "tap StartMenu/Play", "wait 1.2");
+			Assert.Equal(Gm.chests.Single() + " Chest", Text("ChestPickup/Name"));
 		}
 	}
 
@@ -74,7 +77,7 @@ public class J07_RunEventsTests {
 
 	[Fact]
 	public void J09_LevelEndCompletesChapter() {
-		using (var game = Play(seed: 3)) {
+		using (var game = Play()) {
 			var next = SpawnManager.Instance.levelDb.levels[1];
 			for (int i = 0; i < 1000 && Gm.hud.chapterNumberLabel.text != "Chapter 2"; i++) game.Run("wait 0.1");
 			Assert.Equal("The Highlands", Text("ChapterBox/Chapter"));

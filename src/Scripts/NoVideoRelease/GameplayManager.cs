@@ -148,7 +148,7 @@ public class GameplayManager : Singleton<GameplayManager> {
         CoinMultiplier = 1;
         chapterDiff = 2.7f;
         
-        lastPosition = 0;
+        lastPosition = Player.Instance.transform.position.z;
 	meterValue = 0;
         IsRunning = true;
 
