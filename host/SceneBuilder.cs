@@ -140,11 +140,8 @@ namespace HammerQuest.Host {
 
 		// solid walls along both sides of the track, at the water's edges, from local z on for length
 		static void Sides(Transform parent, float z, float length) {
-			foreach (float x in new[] { -6f, 6f }) {
-				var b = Add<BoxCollider>(Obj("Side", parent).At(x, 0f, z + length / 2f));
-				b.size = new Vector3(1f, 3f, length);
-				b.center = new Vector3(0f, 1.5f, 0f);
-			}
+			foreach (float x in new[] { -6f, 6f })
+				Box("Side", parent, "Untagged", x, z + length / 2f, new Vector3(1f, 3f, length)).GetComponent<BoxCollider>().isTrigger = false;
 		}
 
 		static GameObject Water(Transform parent, float z, float length) {

@@ -54,34 +54,34 @@ namespace UnityEngine {
 		internal override Vector3 BoxCenter { get { return center; } }
 		internal override Vector3 BoxSize { get { float d = radius * 2f; return new Vector3(d, Mathf.Max(height, d), d); } }
 
-		// Moves along x, y and z in turn; the part of a step that would enter a solid (enabled, non-trigger) collider that it
-		// does not already overlap is dropped, so he slides along it. Then he stands on the ground plane.
+		// Moves sideways (x, then z): the part of a step that would enter a solid (enabled, non-trigger) collider that it does not
+		// already overlap is dropped, so he slides along it. Then up or down, standing on the ground plane.
 		public CollisionFlags Move(Vector3 motion) {
 			if (!Alive) { Debug.LogWarning("CharacterController.Move called on inactive controller"); return CollisionFlags.None; }
 			var t = transform;
 			Vector3 before = t.position;
 			var solids = Engine.comps.OfType<Collider>().Where(c => c.Alive && !c.isTrigger && !c.transform.IsChildOf(t)).Select(c => c.bounds).Where(b => !Overlap(bounds, b)).ToList();
-			CollisionFlags hit = CollisionFlags.None;
-			for (int i = 0; i < 3; i++) {
-				float m = On(motion, i), d = m;
-				Vector3 unit = i == 0 ? Vector3.right : i == 1 ? Vector3.up : Vector3.forward;
+			flags = CollisionFlags.None;
+			foreach (var unit in new[] { Vector3.right, Vector3.forward }) {
+				float m = unit.x * motion.x + unit.z * motion.z, d = m;
 				Bounds from = bounds, swept = new Bounds(from.center + unit * (d / 2f), from.extents * 2f + unit * Mathf.Abs(d));
 				foreach (var s in solids)
 					if (Overlap(swept, s)) {
-						d = m > 0f ? Mathf.Min(d, On(s.min - from.max, i)) : Mathf.Max(d, On(s.max - from.min, i));
-						hit |= i != 1 ? CollisionFlags.Sides : m > 0f ? CollisionFlags.Above : CollisionFlags.Below;
+						Vector3 gap = m > 0f ? s.min - from.max : s.max - from.min;
+						float room = unit.x * gap.x + unit.z * gap.z;
+						d = m > 0f ? Mathf.Min(d, room) : Mathf.Max(d, room);
+						flags = CollisionFlags.Sides;
 					}
 				t.position += unit * d;
 			}
+			t.position += new Vector3(0f, motion.y, 0f);
 			float bottom = bounds.min.y;
-			grounded = bottom < 1E-04f || (hit & CollisionFlags.Below) != 0;
-			if (bottom < 1E-04f) t.position += new Vector3(0f, -bottom, 0f);
-			flags = hit | (grounded ? CollisionFlags.Below : CollisionFlags.None);
+			grounded = bottom < 1E-04f;
+			if (grounded) t.position += new Vector3(0f, -bottom, 0f);
+			flags |= grounded ? CollisionFlags.Below : CollisionFlags.None;
 			lastVelocity = Time.deltaTime > 0f ? (t.position - before) / Time.deltaTime : Vector3.zero;
 			return flags;
 		}
-
-		static float On(Vector3 v, int axis) { return axis == 0 ? v.x : axis == 1 ? v.y : v.z; }
 
 		// deeper than a hair on every axis: a box resting against a face does not overlap it
 		static bool Overlap(Bounds a, Bounds b) {
