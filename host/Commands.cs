@@ -50,7 +50,7 @@ namespace HammerQuest.Host {
 					case "drag": return Drag(arg);
 					case "pause":
 					case "resume":
-						Engine.Broadcast("OnApplicationPause", parts[0] == "pause");
+						Engine.Broadcast("OnApplicationPause", parts[0].ToLowerInvariant() == "pause");
 						Engine.Step();
 						return "";
 					case "screen": return Screen();
