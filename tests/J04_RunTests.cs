@@ -70,6 +70,17 @@ public class J04_RunTests {
 			game.Run("tilt 1", "wait 2");
 			Assert.Equal(5.35f, P.transform.position.x, 2); // stopped by the track's side (x 5.5) and still running
 			Assert.Equal(Player.CharState.ALIVE, P.charState);
+
+			// a meter scores the same however far a frame runs: at time scale 0.5 a frame runs half as far
+			float z = Z;
+			score = Gm.PlayerScore;
+			game.Run("wait 1");
+			float perMeter = (Gm.PlayerScore - score) / (Z - z);
+			MainManager.Instance.SetTimeScale(0.5f);
+			z = Z;
+			score = Gm.PlayerScore;
+			game.Run("wait 2");
+			Assert.InRange((Gm.PlayerScore - score) / (Z - z) / perMeter, 0.98f, 1.02f);
 		}
 	}
 

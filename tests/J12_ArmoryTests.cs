@@ -90,6 +90,11 @@ public class J12_ArmoryTests {
 	[Fact]
 	public void J15_TabsSwitchOneAtATime_CoinsAndChestBadgeFollow() {
 		using (var game = Open(100, 99)) {
+			// a tab asked for before the tab manager's Start ran (no current tab yet) is shown
+			var armory = WindowManager.Instance.transform.parent.GetComponentsInChildren<MAWindowArmory>(true).First();
+			armory.armorTab.transform.parent.GetComponent<UITabManager>().ShowTab(armory.armorTab);
+			Assert.True(armory.armorTab.gameObject.activeSelf);
+
 			game.Run("tap StartMenu/Armory", "wait 0.5");
 			var a = Armory;
 			Assert.Equal("99+", a.notification.value.text);

@@ -28,6 +28,9 @@ public class J20_SavedDataTests {
 			Assert.Equal(0, ArmoryPrefs.Instance.GetWeaponLevel(hammer));
 			Assert.Equal(Guid.Empty, GamePrefs.PlayerGuid);
 			Assert.Equal(77, StatsPrefs.TotalDistance);
+
+			GamePrefs.ResetPlayer();
+			Assert.False(GamePrefs.HasPlayer);
 		}
 	}
 

@@ -157,7 +157,7 @@ public class J22_InputWidgetTests {
 		return item;
 	}
 
-	// full at level 5: no price, all bars, no select button; a level out of 0..5 is refused
+	// full at level 5: no price, all bars, no upgrade button, still selectable; a level out of 0..5 is refused
 	[Fact]
 	public void ArmoryItemFullAtFiveRefusesOutOfRange() {
 		using (var game = new TestGame(server: false)) {
@@ -165,7 +165,7 @@ public class J22_InputWidgetTests {
 			item.SetLevel(5);
 			Assert.Equal("Fully upgraded", item.upgradeButtonLabel.text);
 			Assert.True(item.upgradeBars.All(b => b.activeSelf));
-			Assert.False(item.selectButton.activeSelf);
+			Assert.True(item.selectButton.activeSelf && !item.upgradeButton.activeSelf);
 			Assert.Throws<UnityException>(() => item.SetLevel(-1));
 			Assert.Throws<UnityException>(() => item.SetLevel(6));
 		}

@@ -154,6 +154,7 @@ namespace UnityEngine {
 		public static float timeScale { get { return scale; } set { scale = Mathf.Max(0f, value); } }
 		public static float deltaTime { get; private set; } = Frame;
 		public static float unscaledDeltaTime { get { return Frame; } }
+		public static float fixedDeltaTime { get { return Frame; } }
 		static double now, sinceLoad, real;
 		public static float time { get { return (float)now; } }
 		public static float timeSinceLevelLoad { get { return (float)sinceLoad; } }

@@ -49,7 +49,7 @@ public static class GamePrefs
 
     public static void ResetPlayer()
     {
-        PlayerGuid = Guid.Empty;
-        PlayerName = string.Empty;
+        PlayerPrefs.DeleteKey(gamePrefix + playerGuidKey);
+        PlayerPrefs.DeleteKey(gamePrefix + playerNameKey);
     }
 }

@@ -65,6 +65,7 @@ public class GameplayManager : Singleton<GameplayManager> {
 	public Chapter chapter;
     private float meterValue;
     private float lastPosition;
+    private float scoreRest;
 
     private Transition<Color> fogAndBgTransition;
     private Transition<Color> ambientTransition;
@@ -149,6 +150,7 @@ public class GameplayManager : Singleton<GameplayManager> {
         chapterDiff = 2.7f;
         
         lastPosition = Player.Instance.transform.position.z;
+        scoreRest = 0;
 	meterValue = 0;
         IsRunning = true;
 
@@ -248,7 +250,11 @@ public class GameplayManager : Singleton<GameplayManager> {
 	}
 
     private void UpdateHUD() {
-        PlayerScore += (int)Mathf.Pow(Vector3.Distance(new Vector3(0f, 0f, Player.Instance.transform.position.z), new Vector3(0f, 0f, lastPosition))*22, 1.54f);
+        // each meter scores as one physics step at the run speed would, whatever the frame rate; a part of a point waits for the next frame
+        float step = Player.Instance.movementSpeed.runSpeed * Time.fixedDeltaTime;
+        scoreRest += Vector3.Distance(new Vector3(0f, 0f, Player.Instance.transform.position.z), new Vector3(0f, 0f, lastPosition)) * Mathf.Pow(step*22, 1.54f) / step;
+        PlayerScore += (int)scoreRest;
+        scoreRest -= (int)scoreRest;
         lastPosition = Player.Instance.transform.position.z;
         hud.SetScore(PlayerScore);
         hud.SetMeterValue(meterValue);

@@ -19,12 +19,12 @@ public class ArmoryItem : MonoBehaviour {
         if (level > 4)
         {
             upgradeButtonLabel.text = "Fully upgraded";
-            SetButtonActive(false);
+            upgradeButton.SetActive(false);
         }
         else
         {
             upgradeButtonLabel.text = "Upgrade for " + prices[level];
-            SetButtonActive(true);
+            upgradeButton.SetActive(true);
         }
 
 		for (var i = 0; i < 5; i++) {

@@ -24,7 +24,7 @@ public class UITabManager : MonoBehaviour {
 
 	public void ShowTab (UITab tab) {
 		if (currentTab == tab || tab == null)  return;
-		currentTab.gameObject.SetActive (false);
+		if (currentTab != null)  currentTab.gameObject.SetActive (false);
 		tab.gameObject.SetActive (true);
 		currentTab = tab;
 	}
