@@ -44,6 +44,7 @@ public class MAWindowHighscore : UIWindow
             if (s)
             {
                 List<Highscore> highscores = StatsWebManager.DeserializeHighscores(c);
+                scoreScrollList.ClearItems();
                 DisplayScores(highscores);
                 messageLabel.text = string.Empty;
             }

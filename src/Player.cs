@@ -261,6 +261,7 @@ public class Player : Singleton<Player> {
 
 	private void Move() {
 		InputAction action = LatestInput;
+		bool fromBuffer = action == InputAction.Nothing;
 		if (action == InputAction.Nothing)
 			action = BufferedInput;
 
@@ -292,8 +293,11 @@ public class Player : Singleton<Player> {
 					soundState = SoundManager.MovementSoundState.JUMP;
 				}
 				else {
-					// Buffers the jumping input if character is in air
-					BufferedInput = InputAction.Jump;
+					// Buffers the jumping input if character is in air; a buffered jump keeps the time it was pressed, so it runs out
+					if (fromBuffer)
+						bufferedInput = InputAction.Jump;
+					else
+						BufferedInput = InputAction.Jump;
 				}
 				break;
 			case InputAction.Slide:

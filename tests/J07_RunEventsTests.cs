@@ -185,8 +185,8 @@ public class J07_RunEventsTests {
 	// a chapter's first section is a Start section holding the chapter's chest
 	[Theory]
 	[InlineData(1, 30000, false, "Iron Chest")]
-	[InlineData(3, 0, false, "Rare Chest")]
-	[InlineData(3, 0, true, "Iron Chest")]
+	[InlineData(3, 1000000000, false, "Rare Chest")]
+	[InlineData(3, 1000000000, true, "Normal Chest")]
 	[InlineData(4, 30000, false, "Normal Chest")]
 	public void StartSection_PlacesChapterChest(int chapter, int score, bool hadRare, string chest) {
 		using (var game = Play()) {

@@ -6,7 +6,7 @@ using System.Text;
 using System.Threading.Tasks;
 
 namespace UnityEngine {
-	public sealed class WWW {
+	public sealed class WWW : IDisposable {
 		static readonly HttpClient client = new HttpClient(new SocketsHttpHandler { UseProxy = false }) { Timeout = TimeSpan.FromSeconds(5) };
 
 		public byte[] bytes { get; private set; } = new byte[0];
@@ -17,7 +17,7 @@ namespace UnityEngine {
 		// Finished when the constructor returns; error holds the failure or a non-2xx status.
 		public WWW(string url, byte[] postData, Hashtable headers) {
 			try {
-				var request = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, url);
+				using var request = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, url);
 				request.Headers.ConnectionClose = true; // each WWW is a request of its own; no connection is kept for the next
 				if (postData != null) {
 					request.Content = new ByteArrayContent(postData);
@@ -41,5 +41,8 @@ namespace UnityEngine {
 			}
 			isDone = true;
 		}
+
+		// the connection is closed when the constructor returns; this lets go of the body
+		public void Dispose() { bytes = new byte[0]; }
 	}
 }

@@ -27,7 +27,7 @@ public class CameraManager : Singleton<CameraManager> {
 		startPosition = new GameObject ("Start position <camera>");
 		startPosition.transform.position = transform.position;
 		startPosition.transform.rotation = transform.rotation;
-		lastPos = target.position.y;
+		if (target != null) lastPos = target.position.y;
 	}
 
 	public void Reset ()

@@ -51,11 +51,16 @@ public class WebManager : Singleton<WebManager>
                 {
                         callback(false, GetContent(www.text));
                 }
+                www.Dispose();
         }
         
         private string GetContent(string jsonString)
         {
                 var jsonObj = JSONObject.Parse(jsonString);
+                if (jsonObj == null || jsonObj.GetValue("Content") == null)
+                {
+                        return "Connection error!";
+                }
                 var content = jsonObj.GetValue("Content").Str;
                 return content;
         }
@@ -63,7 +68,7 @@ public class WebManager : Singleton<WebManager>
         private bool StatusCodeIsOk(string jsonString)
         {
                 var jsonObj = JSONObject.Parse(jsonString);
-                if(jsonObj.ContainsKey("StatusCode"))
+                if(jsonObj != null && jsonObj.ContainsKey("StatusCode"))
                 {
                         var statusCode = jsonObj.GetNumber("StatusCode");
                         if (statusCode == 200 || statusCode == 201)

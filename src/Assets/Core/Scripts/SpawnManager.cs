@@ -148,7 +148,7 @@ public class SpawnManager : Singleton<SpawnManager>
 
 	public float SpawnCoins( Transform tran, int luck)
 	{
-		var count = Random.Range(3, 4);
+		var count = Random.Range(3, 5);
 		var chance = 10;
 		
 		var isRare = (chance + luck) > Random.Range(1, 100);
@@ -322,7 +322,7 @@ public class SpawnManager : Singleton<SpawnManager>
 
 			var chance = Random.Range(0, 1000);
 
-			float rare = Mathf.Pow((1 - 25000.0f/Singleton<GameplayManager>.Instance.PlayerScore), 20) * 1000.0f;
+			float rare = Mathf.Pow(Mathf.Max(0, 1 - 25000.0f/Singleton<GameplayManager>.Instance.PlayerScore), 20) * 1000.0f;
 			float normal = Mathf.Pow((1 - 25000.0f/Singleton<GameplayManager>.Instance.PlayerScore), 9)*1200.0f;
 
 			if (rare > chance && Singleton<GameplayManager>.Instance.chapter.ChapterNumber > 2
@@ -419,12 +419,12 @@ public class SpawnManager : Singleton<SpawnManager>
             else if (nextSectionCount < nextSectionLimit)
             {
                section = latestSection.NextSections.GetRandom().section;
-               nextSectionCount = 0;
+               nextSectionCount++;
             }
             else
             {
                 section = latestSection.NextSections[0].section;
-                nextSectionCount++;
+                nextSectionCount = 0;
             }
             
             

@@ -13,6 +13,7 @@ namespace Dallevex.Generic
                 public T current;
                 T wanted;
                 public float time;
+                float t;
 
                 bool moving;
                 
@@ -31,8 +32,9 @@ namespace Dallevex.Generic
 
                 public void TransitionTo(T wanted)
                 {
-                        current = this.wanted;
+                        current = lerpDelegate(current, this.wanted, t);
                         this.wanted = wanted;
+                        t = 0f;
 
                         Singleton<CustomCoroutine>.Instance.StartCustomCoroutine(ExecuteTransition());
                 }
@@ -41,6 +43,7 @@ namespace Dallevex.Generic
                 {
                         this.current = current;
                         this.wanted = wanted;
+                        t = 0f;
 
                         Singleton<CustomCoroutine>.Instance.StartCustomCoroutine(ExecuteTransition());
                 }
@@ -51,7 +54,7 @@ namespace Dallevex.Generic
                         {
                                 moving = true;
                                 
-                                var t = 0f;
+                                t = 0f;
                                 while (t < 1)
                                 {
                                         t += Time.deltaTime / time;

@@ -25,7 +25,7 @@ public class MAWindowStartMenu : UIWindow
                 WWW www = new WWW(url, null, headers);
                 yield return www;
 
-                if (www.error != null || string.IsNullOrEmpty(www.text))
+                if (www.error != null || JSONObject.Parse(www.text) == null)
                 {
                         motdContainer.SetActive(false);
                 }
@@ -35,6 +35,7 @@ public class MAWindowStartMenu : UIWindow
                         Motd motd = DeserializeJSON(www.text);
                         motdMessage.text = motd.Content;
                 }
+                www.Dispose();
         }
 
         private Motd DeserializeJSON(string json)

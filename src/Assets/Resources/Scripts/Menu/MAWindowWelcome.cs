@@ -51,6 +51,10 @@ public class MAWindowWelcome : UIWindow
 
                                                                 Singleton<WindowManager>.Instance.Show(startWindow);
                                                         }
+                                                        else
+                                                        {
+                                                                messageLabel.text = "An unknown error occured";
+                                                        }
                                                 }
                                                 else
                                                 {
@@ -58,8 +62,6 @@ public class MAWindowWelcome : UIWindow
                                                         GamePrefs.RegisterPlayer(new Guid(idString), name);
                                                         Singleton<WindowManager>.Instance.Show(startWindow);
                                                 }
-
-                                                messageLabel.text = "An unknown error occured";
                                         }
                                         else
                                         {
