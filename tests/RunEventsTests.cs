@@ -4,7 +4,7 @@ using Dallevex.SpawnSystem;
 using UnityEngine;
 using Xunit;
 
-public class J07_RunEventsTests {
+public class RunEventsTests {
 	static GameplayManager Gm { get { return GameplayManager.Instance; } }
 	static Player P { get { return Player.Instance; } }
 
@@ -33,7 +33,7 @@ public class J07_RunEventsTests {
 	}
 
 	[Fact]
-	public void J07_ChestsPickedUpShowBannerAndAreStoredAtGameOver() {
+	public void ChestsPickedUpShowBannerAndAreStoredAtGameOver() {
 		using (var game = Play(seed: 49)) {
 			var seen = new List<string>();
 			string last = null;
@@ -59,7 +59,7 @@ public class J07_RunEventsTests {
 	}
 
 	[Fact]
-	public void J08_FullMeterDoubleTapRunsSpecialAttack() {
+	public void FullMeterDoubleTapRunsSpecialAttack() {
 		using (var game = Play()) {
 			game.Run("doubletap", "wait 0.1");
 			Assert.False(P.shield.activeSelf); // meter empty: nothing
@@ -76,7 +76,7 @@ public class J07_RunEventsTests {
 	}
 
 	[Fact]
-	public void J09_LevelEndCompletesChapter() {
+	public void LevelEndCompletesChapter() {
 		using (var game = Play()) {
 			var next = SpawnManager.Instance.levelDb.levels[1];
 			for (int i = 0; i < 1000 && Gm.hud.chapterNumberLabel.text != "Chapter 2"; i++) game.Run("wait 0.1");
@@ -91,7 +91,7 @@ public class J07_RunEventsTests {
 	}
 
 	[Fact]
-	public void J21_ScenePropsDoTheirPartEachFrame() {
+	public void ScenePropsDoTheirPartEachFrame() {
 		using (var game = Play(tutorial: true)) {
 			foreach (var (z, dir) in new[] { (52f, "up"), (104f, "down"), (155f, "left"), (205f, "left") }) {
 				Until(game, z);

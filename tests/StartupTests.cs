@@ -6,13 +6,13 @@ using HammerQuest.Host;
 using UnityEngine;
 using Xunit;
 
-public class J01_StartupTests {
+public class StartupTests {
 	// the app started again on the running test engine: against the test's server, or another URL/key
 	static void Restart(TestGame game, string url = null, string key = TestGame.Key) {
 		new HostCommands(new HostSettings { ServerUrl = url ?? game.Url, Key = key, PrefsFile = game.Host.Settings.PrefsFile });
 	}
 
-	static string TempPrefs() { return Path.Combine(Path.GetTempPath(), "j01-" + Guid.NewGuid() + ".json"); }
+	static string TempPrefs() { return Path.Combine(Path.GetTempPath(), "startup-" + Guid.NewGuid() + ".json"); }
 
 	static GameObject Motd { get { return ((MAWindowStartMenu)MainManager.Instance.homeWindow).motdContainer; } }
 
@@ -25,7 +25,7 @@ public class J01_StartupTests {
 	}
 
 	[Fact]
-	public void J01_FirstStartWelcomesWithDefaultGear_RegisteredStartShowsStartMenu() {
+	public void FirstStartWelcomesWithDefaultGear_RegisteredStartShowsStartMenu() {
 		string prefs = TempPrefs();
 		try {
 			using (var game = new TestGame(prefsFile: prefs)) {
@@ -54,7 +54,7 @@ public class J01_StartupTests {
 	}
 
 	[Fact]
-	public void J02_GoodNameRegistered_IdAndNameStored_StartMenuShown() {
+	public void GoodNameRegistered_IdAndNameStored_StartMenuShown() {
 		using (var game = new TestGame()) {
 			game.Register("Hammerer");
 			var screen = game.Screen;
@@ -67,7 +67,7 @@ public class J01_StartupTests {
 	}
 
 	[Fact]
-	public void J03_StartMenuUploadsPendingArmory_ClearsFlags_ShowsMotd() {
+	public void StartMenuUploadsPendingArmory_ClearsFlags_ShowsMotd() {
 		using (var game = new TestGame(motd: "Double coins!")) {
 			game.Register("Syncer"); // the first start's default gear is pending
 			Assert.False(ArmoryPrefs.HasPendingHammerUpload || ArmoryPrefs.HasPendingArmorUpload);

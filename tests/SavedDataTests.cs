@@ -2,11 +2,11 @@ using System;
 using UnityEngine;
 using Xunit;
 
-public class J20_SavedDataTests {
+public class SavedDataTests {
 	const string Stats = "HammerQuest-Stats-", GuidKey = "HammerQuest-Game-PlayerGuid";
 
 	[Fact]
-	public void J20_ValuesKeptWithChecksum_TamperedReadsDefault() {
+	public void ValuesKeptWithChecksum_TamperedReadsDefault() {
 		using (var game = new TestGame()) {
 			game.Register("Keeper");
 			Assert.True(GamePrefs.HasPlayer);

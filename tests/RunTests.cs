@@ -4,7 +4,7 @@ using HammerQuest;
 using UnityEngine;
 using Xunit;
 
-public class J04_RunTests {
+public class RunTests {
 	static Player P { get { return Player.Instance; } }
 	static GameplayManager Gm { get { return GameplayManager.Instance; } }
 	static float Z { get { return P.transform.position.z; } }
@@ -41,7 +41,7 @@ public class J04_RunTests {
 	}
 
 	[Fact]
-	public void J04_Play_RunsOverSpawnedSections_SwipesAndTiltMove() {
+	public void Play_RunsOverSpawnedSections_SwipesAndTiltMove() {
 		using (var game = Started()) {
 			Assert.Equal(Player.CharState.ALIVE, P.charState);
 			Assert.True(TestGame.Find("Windows/HUD") != null && Z > 10f);
@@ -85,7 +85,7 @@ public class J04_RunTests {
 	}
 
 	[Fact]
-	public void J05_SwingAtCrate_BreaksIt_CoinsFlyToRunCoins() {
+	public void SwingAtCrate_BreaksIt_CoinsFlyToRunCoins() {
 		using (var game = Started()) {
 			var crate = Drop("Obstacle_Crates", 3f).transform.Find("Crate");
 			game.Run("swipe left");
@@ -111,7 +111,7 @@ public class J04_RunTests {
 	}
 
 	[Fact]
-	public void J06_HitWhileHurt_Dies_GameOverAddsCoinsAndKeepsStats() {
+	public void HitWhileHurt_Dies_GameOverAddsCoinsAndKeepsStats() {
 		using (var game = Started()) {
 			Drop("Obstacle_Crates", 3f);
 			game.Run("swipe left", "wait 2");

@@ -2,13 +2,13 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class J10_MenuFlowTests {
+public class MenuFlowTests {
 	static bool On(string path) { return TestGame.Find(path) != null; }
 	static string Text(string path) { return TestGame.Find(path).GetComponent<UILabel>().text; }
 	static ChestUnlocker Unlocker { get { return Object.FindObjectOfType<ChestUnlocker>(); } }
 
 	[Fact]
-	public void J10_PauseStopsTime_ResumeCountsDownOnRealTime() {
+	public void PauseStopsTime_ResumeCountsDownOnRealTime() {
 		using (var game = new TestGame()) {
 			game.Register();
 			game.Run("tap StartMenu/Play", "wait 1", "tap HUD/Pause");
@@ -76,7 +76,7 @@ public class J10_MenuFlowTests {
 	}
 
 	[Fact]
-	public void J11_SwipeOpensRunChest_GoldIntoWallet_ChestRemoved() {
+	public void SwipeOpensRunChest_GoldIntoWallet_ChestRemoved() {
 		using (var game = new TestGame()) {
 			game.Register();
 			game.Run("tap StartMenu/Play", "wait 1");
@@ -162,7 +162,7 @@ public class J10_MenuFlowTests {
 	}
 
 	[Fact]
-	public void J19_WindowsChangeBehindBlocker_PopupsAnswer() {
+	public void WindowsChangeBehindBlocker_PopupsAnswer() {
 		using (var game = new TestGame()) {
 			game.Register();
 			game.Run("tap StartMenu/Armory");

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class J12_ArmoryTests {
+public class ArmoryTests {
 	static ArmoryPrefs Prefs { get { return Singleton<ArmoryPrefs>.Instance; } }
 	static MAWindowArmory Armory { get { return Object.FindObjectOfType<MAWindowArmory>(); } }
 
@@ -16,7 +16,7 @@ public class J12_ArmoryTests {
 	}
 
 	[Fact]
-	public void J12_HammerTab_ListsBestFirst_UseEquips_UpgradeCostsCoins() {
+	public void HammerTab_ListsBestFirst_UseEquips_UpgradeCostsCoins() {
 		using (var game = Open(1500)) {
 			Prefs.AddWeapon(Prefs.GetHammer("Iron Hammer"));
 			Prefs.AddWeapon(Prefs.GetHammer("Stone Crusher"));
@@ -44,7 +44,7 @@ public class J12_ArmoryTests {
 	}
 
 	[Fact]
-	public void J13_ArmourTab_UseSetsSkin_UpgradeRaisesBars() {
+	public void ArmourTab_UseSetsSkin_UpgradeRaisesBars() {
 		using (var game = Open(2000)) {
 			Prefs.AddArmor(Prefs.GetArmor("Dragon Scale"));
 			game.Run("tap StartMenu/Armory", "wait 0.5", "tap Armours", "wait 0.2");
@@ -63,7 +63,7 @@ public class J12_ArmoryTests {
 	}
 
 	[Fact]
-	public void J14_SpecialTab_BuyAtSixTimes_ThenUpgradeAndUse() {
+	public void SpecialTab_BuyAtSixTimes_ThenUpgradeAndUse() {
 		using (var game = Open(9000 + 3000)) {
 			game.Run("tap StartMenu/Armory", "wait 0.5", "tap Specials", "wait 0.2");
 			var items = Armory.attackTab.scrollList.items.Select(i => i.GetComponent<UISpecialAttack>()).ToList();
@@ -88,7 +88,7 @@ public class J12_ArmoryTests {
 	}
 
 	[Fact]
-	public void J15_TabsSwitchOneAtATime_CoinsAndChestBadgeFollow() {
+	public void TabsSwitchOneAtATime_CoinsAndChestBadgeFollow() {
 		using (var game = Open(100, 99)) {
 			// a tab asked for before the tab manager's Start ran (no current tab yet) is shown
 			var armory = WindowManager.Instance.transform.parent.GetComponentsInChildren<MAWindowArmory>(true).First();

@@ -3,7 +3,7 @@ using Boomlagoon.JSON;
 using UnityEngine;
 using Xunit;
 
-public class J16_StoreScoresOptionsTests {
+public class StoreScoresOptionsTests {
 	static string Text(string path) {
 		var go = TestGame.Find(path);
 		return go == null ? null : go.GetComponent<UILabel>().text;
@@ -16,7 +16,7 @@ public class J16_StoreScoresOptionsTests {
 	}
 
 	[Fact]
-	public void J16_StoreListsItems_BuyAnswersPurchaseFailed_NothingAdded() {
+	public void StoreListsItems_BuyAnswersPurchaseFailed_NothingAdded() {
 		using (var game = Started()) {
 			game.Run("tap StartMenu/Store", "wait 0.5");
 			Assert.Equal("error", Text("Treasure/Price"));
@@ -102,7 +102,7 @@ public class J16_StoreScoresOptionsTests {
 	}
 
 	[Fact]
-	public void J17_HighscoresShowOwnPlaceLeaderboardAndLocalStats() {
+	public void HighscoresShowOwnPlaceLeaderboardAndLocalStats() {
 		using (var game = Started()) {
 			Other("Anna", 900);
 			Other("Bertil", 5000);
@@ -145,7 +145,7 @@ public class J16_StoreScoresOptionsTests {
 	}
 
 	[Fact]
-	public void J18_OptionsShowStored_ChecksStored_SaveApplies() {
+	public void OptionsShowStored_ChecksStored_SaveApplies() {
 		using (var game = Started()) {
 			OptionsPrefs.PlayedTutorial = 1;
 			OptionsPrefs.GraphicsLevel = 2;

@@ -6,7 +6,7 @@ using Dallevex.NGUIExtensions;
 using UnityEngine;
 using Xunit;
 
-public class J22_InputWidgetTests {
+public class InputWidgetTests {
 	static Touch T(TouchPhase phase, float dx = 0f, float dy = 0f, int taps = 1, int finger = 0) {
 		return new Touch { fingerId = finger, position = new Vector2(480f + dx, 320f + dy), phase = phase, tapCount = taps };
 	}
@@ -47,7 +47,7 @@ public class J22_InputWidgetTests {
 	[InlineData("OldAndroidAndIphoneInputManager", -100, 0, InputAction.Hit)]
 	[InlineData("OldAndroidAndIphoneInputManager", 100, 0, InputAction.Attack)]
 	[InlineData("OldAndroidAndIphoneInputManager", 20, 0, InputAction.Nothing)]
-	public void J22_InputReadersTurnSwipesIntoActions(string type, float dx, float dy, InputAction expected) {
+	public void InputReadersTurnSwipesIntoActions(string type, float dx, float dy, InputAction expected) {
 		using (var game = new TestGame(server: false)) {
 			Assert.Equal(expected, Swipe(Make(type), dx, dy));
 		}
@@ -99,7 +99,7 @@ public class J22_InputWidgetTests {
 	}
 
 	[Fact]
-	public void J23_WidgetsShowWhatTheyAreHanded() {
+	public void WidgetsShowWhatTheyAreHanded() {
 		using (var game = new TestGame(server: false)) {
 			var box = Scene<MARecieveItemBox>();
 			box.Show("Iron Hammer");
