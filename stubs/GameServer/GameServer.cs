@@ -165,7 +165,7 @@ public sealed class GameServer : IDisposable {
 	JsonObject SetGear(Player player, JsonObject json, string kind) {
 		var list = json[kind + "s"] as JsonArray;
 		var current = Text(json, kind);
-		if (list == null || current == null || list.Any(i => !(i is JsonObject) || Text((JsonObject)i, "Id") == null))
+		if (list == null || current == null || list.Any(i => !(i is JsonObject item) || Text(item, "Id") == null))
 			return Answer(400, kind + "s must be a list of {Id, Level} and " + kind + " an id");
 		list = (JsonArray)list.DeepClone();
 		if (kind == "Hammer") {

@@ -48,7 +48,7 @@ namespace UnityEngine {
 
 		internal void Stop() { enabled = false; time = 0f; }
 
-		// Moves time on; at the end Once rewinds and stops, Loop wraps, ClampForever holds. Events crossed are sent afterwards.
+		// Moves time on; at the end Once rewinds and stops, Loop wraps. Events crossed are sent afterwards.
 		internal void Advance(float dt) {
 			float step = dt * speed, len = length, from = time, to = from + step;
 			if (step == 0f) return;

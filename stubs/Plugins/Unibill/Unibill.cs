@@ -57,8 +57,7 @@ public static class Unibiller {
 	static void Raise<T>(Action<T> handlers, T arg) {
 		if (handlers == null) return;
 		foreach (Action<T> h in handlers.GetInvocationList()) {
-			var owner = h.Target as UnityEngine.Object;
-			if (h.Target is UnityEngine.Object && owner == null) continue;
+			if (h.Target is UnityEngine.Object owner && owner == null) continue;
 			h(arg);
 		}
 	}
